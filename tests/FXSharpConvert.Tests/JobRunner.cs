@@ -75,13 +75,14 @@ namespace FXSharpConvert.Tests
         public string MakeImage(string name, int width, int height, System.Drawing.Imaging.ImageFormat format)
         {
             string path = PathOf(name);
-            using (Bitmap bitmap = new Bitmap(width, height))
+            using (Bitmap bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
             {
-                using (Graphics graphics = Graphics.FromImage(bitmap))
-                {
-                    graphics.Clear(Color.SkyBlue);
-                    graphics.FillEllipse(Brushes.DarkRed, 0, 0, width / 2, height / 2);
-                }
+                // Noise, like a photo, so that its size stands out in a PDF.
+                System.Drawing.Imaging.BitmapData data = bitmap.LockBits(new Rectangle(0, 0, width, height), System.Drawing.Imaging.ImageLockMode.WriteOnly, bitmap.PixelFormat);
+                byte[] pixels = new byte[data.Stride * height];
+                new Random(width).NextBytes(pixels);
+                System.Runtime.InteropServices.Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+                bitmap.UnlockBits(data);
                 bitmap.Save(path, format);
             }
             return path;

@@ -44,7 +44,7 @@ namespace Aspose.Pdf.Facades
             bool asked = false;
             try
             {
-                PdfReader.Open(path, PdfDocumentOpenMode.InformationOnly, args => { asked = true; args.Abort = true; }).Close();
+                PdfReader.Open(path, PdfDocumentOpenMode.InformationOnly, args => { asked = true; args.Abort = true; })?.Close();
             }
             catch (PdfReaderException) when (asked)
             {
