@@ -2,6 +2,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using PdfSharp.Drawing;
 
 namespace Aspose.Pdf
@@ -23,11 +24,18 @@ namespace Aspose.Pdf
             using (Bitmap bitmap = new Bitmap(image.Width, image.Height, PixelFormat.Format32bppArgb))
             {
                 using (Graphics graphics = Graphics.FromImage(bitmap))
-                using (ImageAttributes attributes = new ImageAttributes())
                 {
-                    attributes.SetColorMatrix(new ColorMatrix { Matrix33 = (float)opacity });
-                    graphics.DrawImage(image, new System.Drawing.Rectangle(0, 0, image.Width, image.Height), 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, attributes);
+                    graphics.DrawImage(image, 0, 0, image.Width, image.Height);
                 }
+                BitmapData data = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+                byte[] pixels = new byte[data.Stride * bitmap.Height];
+                Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+                for (int alpha = 3; alpha < pixels.Length; alpha += 4)
+                {
+                    pixels[alpha] = (byte)(pixels[alpha] * opacity);
+                }
+                Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+                bitmap.UnlockBits(data);
                 return ToPng(bitmap);
             }
         }

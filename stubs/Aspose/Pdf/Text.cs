@@ -64,7 +64,12 @@ namespace Aspose.Pdf.Text
 
         internal XFont ToXFont() => new XFont(Font.FontName, FontSize, XFontStyleEx.Regular, new XPdfFontOptions(PdfFontEncoding.Unicode));
 
-        internal XBrush ToBrush(double opacity) => new XSolidBrush(XColor.FromArgb((int)(opacity * 255), ForegroundColor.Value));
+        internal XBrush ToBrush(double opacity)
+        {
+            XColor color = ForegroundColor.Value;
+            color.A = opacity;
+            return new XSolidBrush(color);
+        }
     }
 
     public class TextFragment : BaseParagraph
