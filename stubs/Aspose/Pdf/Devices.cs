@@ -62,10 +62,13 @@ namespace Aspose.Pdf.Devices
                     graphics.Clear(System.Drawing.Color.White);
                     foreach (UglyToad.PdfPig.Content.Word word in pigPage.GetWords())
                     {
-                        float size = (float)Math.Max(1, word.BoundingBox.Height * scaleY);
+                        UglyToad.PdfPig.Content.Letter first = word.Letters[0];
+                        float size = (float)Math.Max(1, first.PointSize * scaleY);
                         using (System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans", size, GraphicsUnit.Pixel))
                         {
-                            graphics.DrawString(word.Text, font, Brushes.Black, (float)(word.BoundingBox.Left * scaleX), (float)((pigPage.Height - word.BoundingBox.Top) * scaleY));
+                            // DejaVu Sans rises about 0.93 of its size above the baseline.
+                            float top = (float)((pigPage.Height - first.StartBaseLine.Y) * scaleY - size * 0.93);
+                            graphics.DrawString(word.Text, font, Brushes.Black, (float)(word.BoundingBox.Left * scaleX), top);
                         }
                     }
                 }
