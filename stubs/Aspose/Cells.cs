@@ -1,6 +1,10 @@
-// Stand-in for Aspose.Cells, written from the calls in src/.
-using System;
+// Stand-in for Aspose.Cells, written from the calls in src/: .xls and .xlsx read with NPOI into
+// sheets of cell text, and a plain stand-in for the PDF renderer that lays each sheet out as lines
+// of text on PDF pages through the Aspose.Pdf stand-in.
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using NPOI.SS.UserModel;
 
 namespace Aspose.Cells
 {
@@ -11,37 +15,101 @@ namespace Aspose.Cells
 
     public class PdfSaveOptions
     {
+        /// <summary>A row is always one line of its page, so its columns are never split across pages.</summary>
         public bool AllColumnsInOnePagePerSheet { get; set; }
     }
 
     public class Worksheet
     {
+        internal List<List<string>> Rows = new List<List<string>>();
+
         public string Name { get; set; }
 
-        public void Copy(Worksheet source) => throw new NotImplementedException();
+        /// <summary>Takes the source's cell values; the name stays.</summary>
+        public void Copy(Worksheet source)
+        {
+            Rows = source.Rows.Select(row => row.ToList()).ToList();
+        }
     }
 
+    /// <summary>0-based, as in the library.</summary>
     public class WorksheetCollection
     {
-        public int Count => throw new NotImplementedException();
+        private readonly List<Worksheet> m_sheets = new List<Worksheet>();
 
-        public Worksheet this[int index] => throw new NotImplementedException();
+        public int Count => m_sheets.Count;
 
-        public void Clear() => throw new NotImplementedException();
+        public Worksheet this[int index] => m_sheets[index];
 
-        public Worksheet Add(string name) => throw new NotImplementedException();
+        public void Clear() => m_sheets.Clear();
+
+        /// <summary>A new empty sheet; a name already taken gets a number after it.</summary>
+        public Worksheet Add(string name)
+        {
+            string unique = name;
+            for (int i = 2; m_sheets.Any(sheet => sheet.Name == unique); i++)
+            {
+                unique = name + " (" + i + ")";
+            }
+            Worksheet worksheet = new Worksheet { Name = unique };
+            m_sheets.Add(worksheet);
+            return worksheet;
+        }
     }
 
     public class Workbook
     {
-        public Workbook() => throw new NotImplementedException();
+        /// <summary>A new workbook has one empty sheet.</summary>
+        public Workbook()
+        {
+            Worksheets.Add("Sheet1");
+        }
 
-        public Workbook(string path) => throw new NotImplementedException();
+        public Workbook(string path)
+        {
+            using (FileStream stream = File.OpenRead(path))
+            {
+                IWorkbook workbook = WorkbookFactory.Create(stream);
+                DataFormatter formatter = new DataFormatter();
+                IFormulaEvaluator evaluator = workbook.GetCreationHelper().CreateFormulaEvaluator();
+                for (int i = 0; i < workbook.NumberOfSheets; i++)
+                {
+                    ISheet sheet = workbook.GetSheetAt(i);
+                    Worksheet worksheet = Worksheets.Add(sheet.SheetName);
+                    foreach (IRow row in sheet)
+                    {
+                        worksheet.Rows.Add(Enumerable.Range(0, System.Math.Max(0, (int)row.LastCellNum))
+                            .Select(column => formatter.FormatCellValue(row.GetCell(column), evaluator)).ToList());
+                    }
+                }
+            }
+        }
 
-        public WorksheetCollection Worksheets { get; }
+        public WorksheetCollection Worksheets { get; } = new WorksheetCollection();
 
-        public void Combine(Workbook source) => throw new NotImplementedException();
+        public void Combine(Workbook source)
+        {
+            for (int i = 0; i < source.Worksheets.Count; i++)
+            {
+                Worksheets.Add(source.Worksheets[i].Name).Copy(source.Worksheets[i]);
+            }
+        }
 
-        public void Save(string path, PdfSaveOptions options) => throw new NotImplementedException();
+        /// <summary>Each sheet from a new page, a line a row with its cells' text in order.</summary>
+        public void Save(string path, PdfSaveOptions options)
+        {
+            Pdf.Document pdf = new Pdf.Document();
+            for (int i = 0; i < Worksheets.Count; i++)
+            {
+                Pdf.Page page = pdf.Pages.Add();
+                foreach (List<string> row in Worksheets[i].Rows)
+                {
+                    Pdf.Text.TextFragment fragment = new Pdf.Text.TextFragment(string.Join(" | ", row));
+                    fragment.TextState.FontSize = 10;
+                    page.Paragraphs.Add(fragment);
+                }
+            }
+            pdf.Save(path);
+        }
     }
 }
