@@ -136,10 +136,9 @@ namespace Aspose.Pdf
         /// <summary>Appends a new A4 page.</summary>
         public Page Add()
         {
-            PdfPage pdfPage = m_owner.PdfDoc.AddPage();
-            pdfPage.Width = XUnit.FromPoint(595);
-            pdfPage.Height = XUnit.FromPoint(842);
-            return Append(List.Count, pdfPage);
+            Page page = Append(List.Count, m_owner.PdfDoc.AddPage());
+            page.SetSize(595, 842);
+            return page;
         }
 
         public void Add(Page page)
@@ -160,10 +159,8 @@ namespace Aspose.Pdf
         internal Page InsertAfter(Page page)
         {
             int index = List.IndexOf(page) + 1;
-            PdfPage pdfPage = m_owner.PdfDoc.InsertPage(index);
-            pdfPage.Width = page.PdfPage.Width;
-            pdfPage.Height = page.PdfPage.Height;
-            Page next = Append(index, pdfPage);
+            Page next = Append(index, m_owner.PdfDoc.InsertPage(index));
+            next.SetSize(page.PageInfo.Width, page.PageInfo.Height);
             next.PageInfo.Margin = page.PageInfo.Margin;
             return next;
         }
@@ -282,6 +279,14 @@ namespace Aspose.Pdf
 
         internal Document Owner { get; }
         internal PdfPage PdfPage { get; set; }
+
+        internal void SetSize(double width, double height)
+        {
+            PdfPage.Width = XUnit.FromPoint(width);
+            PdfPage.Height = XUnit.FromPoint(height);
+            PageInfo.Width = width;
+            PageInfo.Height = height;
+        }
 
         public Rectangle GetPageRect(bool considerRotation) => new Rectangle(PdfPage.Width.Point, PdfPage.Height.Point);
 
