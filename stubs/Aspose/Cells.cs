@@ -101,13 +101,7 @@ namespace Aspose.Cells
             Pdf.Document pdf = new Pdf.Document();
             for (int i = 0; i < Worksheets.Count; i++)
             {
-                Pdf.Page page = pdf.Pages.Add();
-                foreach (List<string> row in Worksheets[i].Rows)
-                {
-                    Pdf.Text.TextFragment fragment = new Pdf.Text.TextFragment(string.Join(" | ", row));
-                    fragment.TextState.FontSize = 10;
-                    page.Paragraphs.Add(fragment);
-                }
+                pdf.Pages.AddText(Worksheets[i].Rows.Select(row => string.Join(" | ", row)), 10);
             }
             pdf.Save(path);
         }

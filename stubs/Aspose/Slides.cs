@@ -99,14 +99,7 @@ namespace Aspose.Slides
             Pdf.Document pdf = new Pdf.Document();
             for (int i = 0; i < slides.Count; i++)
             {
-                Pdf.Page page = pdf.Pages.Add();
-                page.SetSize(842, 595);
-                foreach (string line in slides[i].Lines)
-                {
-                    Pdf.Text.TextFragment fragment = new Pdf.Text.TextFragment(line);
-                    fragment.TextState.FontSize = 14;
-                    page.Paragraphs.Add(fragment);
-                }
+                pdf.Pages.AddText(slides[i].Lines, 14).SetSize(842, 595);
                 options.ProgressCallback?.Reporting((i + 1) * 100.0 / slides.Count);
             }
             pdf.Save(path);

@@ -108,13 +108,7 @@ namespace Aspose.Words
             Pdf.Document pdf = new Pdf.Document();
             foreach (List<string> page in m_pages)
             {
-                Pdf.Page pdfPage = pdf.Pages.Add();
-                foreach (string line in page)
-                {
-                    Pdf.Text.TextFragment fragment = new Pdf.Text.TextFragment(line);
-                    fragment.TextState.FontSize = 10;
-                    pdfPage.Paragraphs.Add(fragment);
-                }
+                pdf.Pages.AddText(page, 10);
             }
             pdf.Save(path);
         }

@@ -155,6 +155,19 @@ namespace Aspose.Pdf
             }
         }
 
+        /// <summary>A new A4 page holding the lines as text fragments of the given size.</summary>
+        internal Page AddText(IEnumerable<string> lines, float fontSize)
+        {
+            Page page = Add();
+            foreach (string line in lines)
+            {
+                Text.TextFragment fragment = new Text.TextFragment(line);
+                fragment.TextState.FontSize = fontSize;
+                page.Paragraphs.Add(fragment);
+            }
+            return page;
+        }
+
         /// <summary>A new page after the given one, for text that runs past its bottom.</summary>
         internal Page InsertAfter(Page page)
         {
