@@ -97,6 +97,15 @@ namespace FXSharpConvert.Tests
             }
         }
 
+        /// <summary>The raw bytes of each page's image of a PDF.</summary>
+        public static byte[][] PdfImages(string path)
+        {
+            using (UglyToad.PdfPig.PdfDocument document = UglyToad.PdfPig.PdfDocument.Open(path))
+            {
+                return document.GetPages().Select(page => page.GetImages().Single().RawBytes.ToArray()).ToArray();
+            }
+        }
+
         /// <summary>A licence text encrypted as the host hands it in, with the library's own key.</summary>
         public static string EncryptLicence(string text)
         {

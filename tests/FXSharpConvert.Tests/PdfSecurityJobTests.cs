@@ -80,13 +80,17 @@ namespace FXSharpConvert.Tests
         public void CompressMakesAPhotoPdfClearlySmaller()
         {
             string photo = PathOf("photo.pdf");
-            Finished(Run(17, photo, 1, new[] { Source(MakeImage("photo.png", 1500, 1100, ImageFormat.Png)) }));
+            Finished(Run(17, photo, 1, new[] { Source(MakeImage("photo.png", 1500, 1100, ImageFormat.Png)), Source(MakeImage("drawing.gif", 300, 200, ImageFormat.Gif)) }));
             string text = MakePdf("text", "words");
 
             Finished(Run(18, PathOf("small.pdf"), 2, new[] { Source(photo), Source(text) }));
 
             Assert.True(new FileInfo(PathOf("small_1.pdf")).Length * 4 < new FileInfo(photo).Length);
-            Assert.Single(PdfPages(PathOf("small_1.pdf")));
+            // The indexed-colour GIF image is left as it was.
+            byte[][] before = PdfImages(photo), after = PdfImages(PathOf("small_1.pdf"));
+            Assert.True(after[0].Length * 4 < before[0].Length);
+            Assert.Equal(2, after.Length);
+            Assert.Equal(before[1], after[1]);
             Assert.Equal(new[] { "words" }, PdfPages(PathOf("small_2.pdf")));
         }
     }

@@ -95,15 +95,23 @@ namespace Aspose.Pdf.Optimization
             }
         }
 
+        /// <summary>The name under key, "" where there is none, null where it is no name (an array).</summary>
+        private static string Name(PdfDictionary dictionary, string key)
+        {
+            PdfItem item = dictionary.Elements[key];
+            item = (item as PdfReference)?.Value ?? item;
+            return item == null ? "" : (item as PdfName)?.Value;
+        }
+
         /// <summary>The image as a bitmap, or null for a kind this stand-in leaves alone.</summary>
         private static Bitmap Decode(PdfDictionary image)
         {
-            string filter = image.Elements.GetName("/Filter");
+            string filter = Name(image, "/Filter");
             if (filter == "/DCTDecode")
             {
                 return new Bitmap(new MemoryStream(image.Stream.Value));
             }
-            string colorSpace = image.Elements.GetName("/ColorSpace");
+            string colorSpace = Name(image, "/ColorSpace");
             int components = colorSpace == "/DeviceRGB" ? 3 : colorSpace == "/DeviceGray" ? 1 : 0;
             if ((filter != "/FlateDecode" && filter != "") || image.Elements.ContainsKey("/DecodeParms")
                 || components == 0 || image.Elements.GetInteger("/BitsPerComponent") != 8)
