@@ -378,8 +378,9 @@ namespace FXSharpConvert
                     imageFormat = Aspose.Pdf.Drawing.ImageFormat.Png;
                     break;
             }
-            // The pattern takes every file, so the folder must hold only the rendered pages.
-            string[] strFiles = System.IO.Directory.GetFiles(strPath, "*");
+            // The pattern takes every file, so the folder must hold only the rendered pages; they are
+            // merged in the order of the counter that names them.
+            string[] strFiles = System.IO.Directory.GetFiles(strPath, "*").OrderBy(strFile => int.Parse(Path.GetFileName(strFile))).ToArray();
             List<Stream> streamList = new List<Stream>();
             foreach (string strFile in strFiles)
             {

@@ -1,6 +1,8 @@
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace FXSharpConvert.Tests
@@ -27,17 +29,44 @@ namespace FXSharpConvert.Tests
             Assert.False(File.Exists(PathOf("chosen_3.png")));
         }
 
-        [Fact]
-        public void MergeSetsAllPagesSideBySideAndLeavesNoTemporaryFolder()
+        /// <summary>The pixels of an area of an image, as 32-bit ARGB bytes.</summary>
+        private static byte[] Pixels(Bitmap bitmap, Rectangle area)
         {
-            string first = MakePdf("first", "one");
-            string second = MakePdf("second", "two", "three");
+            BitmapData data = bitmap.LockBits(area, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            byte[] pixels = new byte[area.Width * 4 * area.Height];
+            for (int y = 0; y < area.Height; y++)
+            {
+                Marshal.Copy(data.Scan0 + y * data.Stride, pixels, y * area.Width * 4, area.Width * 4);
+            }
+            bitmap.UnlockBits(data);
+            return pixels;
+        }
+
+        [Fact]
+        public void MergeSetsAllPagesSideBySideInJobOrderAndLeavesNoTemporaryFolder()
+        {
+            // Twelve pages, so that pages 10 and 11 follow page 9.
+            string first = MakePdf("first", Enumerable.Range(1, 9).Select(page => "page " + page).ToArray());
+            string second = MakePdf("second", "page 10", "page 11", "page 12");
             string[] folders = Directory.GetDirectories(Path.GetTempPath());
 
             Finished(Run(11, PathOf("all.png"), 1, new[] { Source(first), Source(second) }));
 
-            Assert.Equal(new Size(3 * 1240, 1754), SizeOf(PathOf("all.png")));
             Assert.DoesNotContain(Directory.GetDirectories(Path.GetTempPath()).Except(folders), folder => !folder.Contains("fxsc-"));
+            Finished(Run(11, PathOf("first.png"), 9, new[] { Source(first) }));
+            Finished(Run(11, PathOf("second.png"), 3, new[] { Source(second) }));
+            string[] pages = Enumerable.Range(1, 9).Select(page => "first_" + page).Concat(Enumerable.Range(1, 3).Select(page => "second_" + page)).ToArray();
+            using (Bitmap all = new Bitmap(PathOf("all.png")))
+            {
+                Assert.Equal(new Size(12 * 1240, 1754), all.Size);
+                for (int page = 0; page < 12; page++)
+                {
+                    using (Bitmap alone = new Bitmap(PathOf(pages[page] + ".png")))
+                    {
+                        Assert.True(Pixels(alone, new Rectangle(0, 0, 1240, 1754)).SequenceEqual(Pixels(all, new Rectangle(page * 1240, 0, 1240, 1754))), pages[page]);
+                    }
+                }
+            }
         }
 
         [Fact]
