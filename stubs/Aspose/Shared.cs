@@ -1,5 +1,5 @@
 // Stand-in for the Aspose libraries: pieces shared by the Pdf, Words, Cells and Slides stand-ins
-// (the licence rule, the DejaVu Sans font resolver for PDFsharp, the text of a PDF page through PdfPig).
+// (the licence rule, the WenQuanYi Micro Hei font resolver for PDFsharp, the text of a PDF page through PdfPig).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,26 +21,41 @@ namespace Aspose
         }
     }
 
-    /// <summary>Serves DejaVu Sans for every font family PDFsharp asks for.</summary>
-    internal class DejaVuFontResolver : IFontResolver
+    /// <summary>
+    /// Serves WenQuanYi Micro Hei, which holds Latin, Greek, Cyrillic and CJK, for every font family
+    /// PDFsharp asks for.
+    /// </summary>
+    internal class WenQuanYiFontResolver : IFontResolver
     {
-        private const string FontFile = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+        private const string FontFile = "/usr/share/fonts/truetype/wqy/wqy-microhei.ttc";
         private static readonly object Sync = new object();
 
         public static void Register()
         {
             lock (Sync)
             {
-                if (!(GlobalFontSettings.FontResolver is DejaVuFontResolver))
+                if (!(GlobalFontSettings.FontResolver is WenQuanYiFontResolver))
                 {
-                    GlobalFontSettings.FontResolver = new DejaVuFontResolver();
+                    GlobalFontSettings.FontResolver = new WenQuanYiFontResolver();
                 }
             }
         }
 
-        public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic) => new FontResolverInfo("DejaVuSans");
+        public FontResolverInfo ResolveTypeface(string familyName, bool bold, bool italic) => new FontResolverInfo("WenQuanYiMicroHei");
 
-        public byte[] GetFont(string faceName) => File.ReadAllBytes(FontFile);
+        /// <summary>
+        /// The collection's first face as a TrueType font, which PDFsharp reads where it reads no
+        /// collection: that face's table directory is copied over the collection's header; its table
+        /// offsets already count from the start of the file.
+        /// </summary>
+        public byte[] GetFont(string faceName)
+        {
+            byte[] font = File.ReadAllBytes(FontFile);
+            int offset = (font[12] << 24) | (font[13] << 16) | (font[14] << 8) | font[15];
+            int tableCount = (font[offset + 4] << 8) | font[offset + 5];
+            Array.Copy(font, offset, font, 0, 12 + 16 * tableCount);
+            return font;
+        }
     }
 
     internal static class PageText

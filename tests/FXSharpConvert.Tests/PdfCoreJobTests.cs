@@ -75,7 +75,7 @@ namespace FXSharpConvert.Tests
         public void TextToPdfStartsEachFileOnAPageAndRunsLongTextOn()
         {
             string first = PathOf("first.txt");
-            File.WriteAllText(first, "Grüße, Привет");
+            File.WriteAllLines(first, new[] { "第一行 中文文本", "Grüße, Привет" });
             string second = PathOf("second.txt");
             File.WriteAllLines(second, Enumerable.Range(1, 120).Select(i => "line " + i));
             string output = PathOf("text.pdf");
@@ -84,7 +84,7 @@ namespace FXSharpConvert.Tests
 
             List<string> pages = PdfPages(output);
             Assert.True(pages.Count >= 3, pages.Count.ToString());
-            Assert.Equal("Grüße, Привет", pages[0]);
+            Assert.Equal("第一行 中文文本Grüße, Привет", pages[0]);
             Assert.StartsWith("line 1line 2", pages[1]);
             Assert.EndsWith("line 120", pages.Last());
         }

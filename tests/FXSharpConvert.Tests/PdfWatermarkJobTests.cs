@@ -19,10 +19,10 @@ namespace FXSharpConvert.Tests
         [Fact]
         public void TextMarksStandOnceOrInAGridOnEveryPage()
         {
-            string single = Watermark("single.pdf", "MARK", "", true, 0.3);
+            string single = Watermark("single.pdf", "机密文件", "", true, 0.3);
             string grid = Watermark("grid.pdf", "MARK", "", false);
 
-            Assert.All(PdfPages(single), page => Assert.Single(Regex.Matches(page, "MARK")));
+            Assert.All(PdfPages(single), page => Assert.Single(Regex.Matches(page, "机密文件")));
             Assert.All(PdfPages(grid), page => Assert.Equal(16, Regex.Matches(page, "MARK").Count));
             Assert.Contains("/ca 0.7", Encoding.ASCII.GetString(File.ReadAllBytes(single)));
         }

@@ -64,10 +64,10 @@ namespace Aspose.Pdf.Devices
                     {
                         UglyToad.PdfPig.Content.Letter first = word.Letters[0];
                         float size = (float)Math.Max(1, first.PointSize * scaleY);
-                        using (System.Drawing.Font font = new System.Drawing.Font("DejaVu Sans", size, GraphicsUnit.Pixel))
+                        using (System.Drawing.Font font = new System.Drawing.Font("WenQuanYi Micro Hei", size, GraphicsUnit.Pixel))
                         {
-                            // DejaVu Sans rises about 0.93 of its size above the baseline.
-                            float top = (float)((pigPage.Height - first.StartBaseLine.Y) * scaleY - size * 0.93);
+                            // WenQuanYi Micro Hei rises about 0.94 of its size above the baseline.
+                            float top = (float)((pigPage.Height - first.StartBaseLine.Y) * scaleY - size * 0.94);
                             graphics.DrawString(word.Text, font, Brushes.Black, (float)(word.BoundingBox.Left * scaleX), top);
                         }
                     }

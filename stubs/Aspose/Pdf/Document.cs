@@ -44,7 +44,7 @@ namespace Aspose.Pdf
 
         public Document()
         {
-            DejaVuFontResolver.Register();
+            WenQuanYiFontResolver.Register();
             PdfDoc = new PdfDocument();
             Pages = new PageCollection(this);
         }

@@ -146,7 +146,7 @@ namespace Aspose.Pdf
         {
             string Repeat(string xml) => xml + xml + xml;
             string fill = "<a:solidFill><a:schemeClr val=\"phClr\"/></a:solidFill>";
-            string font = "<a:latin typeface=\"DejaVu Sans\"/><a:ea typeface=\"\"/><a:cs typeface=\"\"/>";
+            string font = "<a:latin typeface=\"WenQuanYi Micro Hei\"/><a:ea typeface=\"WenQuanYi Micro Hei\"/><a:cs typeface=\"\"/>";
             StringBuilder colors = new StringBuilder();
             string[] names = { "dk1", "lt1", "dk2", "lt2", "accent1", "accent2", "accent3", "accent4", "accent5", "accent6", "hlink", "folHlink" };
             string[] values = { "000000", "FFFFFF", "1F497D", "EEECE1", "4F81BD", "C0504D", "9BBB59", "8064A2", "4BACC6", "F79646", "0000FF", "800080" };

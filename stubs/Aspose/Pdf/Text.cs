@@ -1,5 +1,5 @@
 // Stand-in for Aspose.Pdf.Text, written from the calls in src/: text fragments and their state,
-// drawn with PDFsharp in DejaVu Sans, and a text absorber that reads pages through PdfPig.
+// drawn with PDFsharp in WenQuanYi Micro Hei, and a text absorber that reads pages through PdfPig.
 using System.Text;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
@@ -35,7 +35,7 @@ namespace Aspose.Pdf.Text
 
     public static class FontRepository
     {
-        /// <summary>Every family is served by DejaVu Sans (see DejaVuFontResolver).</summary>
+        /// <summary>Every family is served by WenQuanYi Micro Hei (see WenQuanYiFontResolver).</summary>
         public static Font FindFont(string fontName) => new Font(fontName);
     }
 
@@ -58,7 +58,7 @@ namespace Aspose.Pdf.Text
     public class TextState
     {
         public float FontSize { get; set; } = 12;
-        public Font Font { get; set; } = FontRepository.FindFont("DejaVu Sans");
+        public Font Font { get; set; } = FontRepository.FindFont("WenQuanYi Micro Hei");
         public Color ForegroundColor { get; set; } = Color.Black;
         public TextFormattingOptions FormattingOptions { get; set; }
 
