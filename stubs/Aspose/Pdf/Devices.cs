@@ -51,7 +51,7 @@ namespace Aspose.Pdf.Devices
 
         public void Process(Page page, Stream output)
         {
-            UglyToad.PdfPig.Content.Page pigPage = page.Owner.PigDoc.GetPage(page.Owner.Pages.List.IndexOf(page) + 1);
+            UglyToad.PdfPig.Content.Page pigPage = page.PigPage;
             double scaleX = Resolution.X / 72.0;
             double scaleY = Resolution.Y / 72.0;
             using (Bitmap bitmap = new Bitmap((int)Math.Round(pigPage.Width * scaleX), (int)Math.Round(pigPage.Height * scaleY)))

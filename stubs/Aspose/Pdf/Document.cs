@@ -293,6 +293,9 @@ namespace Aspose.Pdf
         internal Document Owner { get; }
         internal PdfPage PdfPage { get; set; }
 
+        /// <summary>This page as PdfPig reads it from the document's saved form.</summary>
+        internal UglyToad.PdfPig.Content.Page PigPage => Owner.PigDoc.GetPage(Owner.Pages.List.IndexOf(this) + 1);
+
         internal void SetSize(double width, double height)
         {
             PdfPage.Width = XUnit.FromPoint(width);

@@ -100,8 +100,7 @@ namespace Aspose.Pdf.Text
 
         public void Visit(Page page)
         {
-            int number = page.Owner.Pages.List.IndexOf(page) + 1;
-            foreach (string line in PageText.Lines(page.Owner.PigDoc.GetPage(number)))
+            foreach (string line in PageText.Lines(page.PigPage))
             {
                 m_text.AppendLine(line);
             }
