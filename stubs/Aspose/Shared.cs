@@ -58,6 +58,20 @@ namespace Aspose
         }
     }
 
+    internal static class Ooxml
+    {
+        /// <summary>The file's bytes, refused with the message unless it is a zip package (not a binary .doc or .ppt).</summary>
+        public static byte[] Read(string path, string refusal)
+        {
+            byte[] bytes = File.ReadAllBytes(path);
+            if (bytes.Length < 4 || bytes[0] != 'P' || bytes[1] != 'K')
+            {
+                throw new InvalidDataException(refusal);
+            }
+            return bytes;
+        }
+    }
+
     internal static class PageText
     {
         /// <summary>The text lines of a page, in content order.</summary>

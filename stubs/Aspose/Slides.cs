@@ -66,11 +66,7 @@ namespace Aspose.Slides
 
         public Presentation(string path)
         {
-            byte[] bytes = File.ReadAllBytes(path);
-            if (bytes.Length < 4 || bytes[0] != 'P' || bytes[1] != 'K')
-            {
-                throw new InvalidDataException("Unsupported file format: only OOXML presentations (.pptx) are read.");
-            }
+            byte[] bytes = Ooxml.Read(path, "Unsupported file format: only OOXML presentations (.pptx) are read.");
             using (PresentationDocument presentation = PresentationDocument.Open(new MemoryStream(bytes), false))
             {
                 PresentationPart part = presentation.PresentationPart;

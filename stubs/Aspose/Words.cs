@@ -40,11 +40,7 @@ namespace Aspose.Words
 
         public Document(string path)
         {
-            byte[] bytes = File.ReadAllBytes(path);
-            if (bytes.Length < 4 || bytes[0] != 'P' || bytes[1] != 'K')
-            {
-                throw new InvalidDataException("Unsupported file format: only OOXML Word documents (.docx) are read.");
-            }
+            byte[] bytes = Ooxml.Read(path, "Unsupported file format: only OOXML Word documents (.docx) are read.");
             m_pages = new List<List<string>> { new List<string>() };
             using (WordprocessingDocument word = WordprocessingDocument.Open(new MemoryStream(bytes), false))
             {
