@@ -53,17 +53,15 @@ namespace FXSharpConvert
             {
                 if(m_documentCommand.documentList[0].selectPageNums.Count != m_desFiles.Count)
                 {
-                    // Returns after reporting the error, but Process still replaces files and then
-                    // reports finish.
-                    this.UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
-                    return;
+                    // Thrown, so Process reports the error and moves no files.
+                    throw new Exception("Invalid params!");
                 }
 
                 convertSingleExcelToMultiPDF();
             }
             else
             {
-                this.UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
         }
 

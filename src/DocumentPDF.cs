@@ -103,7 +103,7 @@ namespace FXSharpConvert
             {
                 if (m_documentCommand.documentList[0].selectPageNums.Count != m_desFiles.Count)
                 {
-                    UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                    throw new Exception("Invalid params!");
                 }
                 else
                 {
@@ -112,7 +112,7 @@ namespace FXSharpConvert
             }
             else
             {
-                UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
         }
         private void convertMultiPDFToSingleOther()
@@ -245,7 +245,7 @@ namespace FXSharpConvert
             }
             else
             {
-                UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
 
         }
@@ -425,7 +425,7 @@ namespace FXSharpConvert
             {
                 if (m_documentCommand.documentList[0].selectPageNums.Count != m_desFiles.Count)
                 {
-                    UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                    throw new Exception("Invalid params!");
                 }
                 else
                 {
@@ -434,7 +434,7 @@ namespace FXSharpConvert
             }
             else
             {
-                UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
         }
         private void convertMultiPDFToSingleTxt()
@@ -573,7 +573,7 @@ namespace FXSharpConvert
             }
             else
             {
-                UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
         }
         /// <summary>

@@ -74,15 +74,14 @@ namespace FXSharpConvert
                 //分页数与目标文档个数不一致时参数错误
                 if (m_documentCommand.documentList[0].selectPageNums.Count != m_desFiles.Count)
                 {
-                    UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
-                    return;
+                    throw new Exception("Invalid params!");
                 }
 
                 convertSingleExcelToMultiPDF();
             }
             else
             {
-                UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
         }
 

@@ -70,17 +70,15 @@ namespace FXSharpConvert
                 //分页数与目标文档个数不一致时参数错误
                 if (m_documentCommand.documentList[0].selectPageNums.Count != m_desFiles.Count)
                 {
-                    // This only marks the error state and returns; Process then moves files and
-                    // overwrites the state with finished.
-                    UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
-                    return;
+                    // Thrown, so Process reports the error and moves no files.
+                    throw new Exception("Invalid params!");
                 }
 
                 convertSingleWordToMultiPDF();
             }
             else
             {
-                UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_ERROR, "Invalid params!");
+                throw new Exception("Invalid params!");
             }
         }
 

@@ -51,11 +51,12 @@ namespace FXSharpConvert.Tests
         }
 
         [Fact]
-        public void PdfToPdfWithTwoSourcesAndTwoOutputsIsAnError()
+        public void PdfToPdfWithTwoSourcesAndTwoOutputsOrNoOutputIsAnError()
         {
             string pdf = MakePdf("source", "P1");
 
-            Finished(Run(1, PathOf("out.pdf"), 2, new[] { Source(pdf), Source(pdf) }), 5);
+            Assert.Equal("Invalid params!", (string)Finished(Run(1, PathOf("out.pdf"), 2, new[] { Source(pdf), Source(pdf) }), 5)[0]["strErrorMsg"]);
+            Assert.Equal("Invalid params!", (string)Finished(Run(1, PathOf("out.pdf"), 0, new[] { Source(pdf) }), 5)[0]["strErrorMsg"]);
         }
 
         [Fact]
