@@ -29,6 +29,8 @@ namespace FXSharpConvert
 
         private Timer m_progressTimer;  //用于底层没有进度回调时，通过 timer 来回调进度
         private int m_nProgress;
+        // Held by a tick and by StopProgressTimer, so no tick runs on once the timer is stopped.
+        private readonly object m_progressLock = new object();
 
         #region 构造函数
 
@@ -202,8 +204,12 @@ namespace FXSharpConvert
         /// </summary>
         protected void StopProgressTimer()
         {
-            if (m_progressTimer != null)
-                m_progressTimer.Dispose();
+            lock (m_progressLock)
+            {
+                if (m_progressTimer != null)
+                    m_progressTimer.Dispose();
+                m_progressTimer = null;
+            }
         }
 
         /// <summary>
@@ -227,26 +233,33 @@ namespace FXSharpConvert
         /// <param name="obj"></param>
         private void ProgressTimerCallback(object obj)
         {
-            // Runs on a thread-pool thread, not on the thread doing the conversion.
-            m_nProgress++;
-
-            // Simulated progress stops at 70 so a slow conversion never looks nearly done; the
-            // finish state sets 100.
-            if (m_nProgress > 70)
+            lock (m_progressLock)
             {
-                m_progressTimer.Dispose();
-                return;
+                // A tick already queued when the timer was stopped does nothing.
+                if (m_progressTimer == null)
+                    return;
+
+                // Runs on a thread-pool thread, not on the thread doing the conversion.
+                m_nProgress++;
+
+                // Simulated progress stops at 70 so a slow conversion never looks nearly done; the
+                // finish state sets 100.
+                if (m_nProgress > 70)
+                {
+                    m_progressTimer.Dispose();
+                    return;
+                }
+
+
+                // Ticks slow from 1 s to 2.2 s at 20 and to 5 s at 50; reaching 70 takes about 20 + 66
+                // + 100 = 186 s.
+                if (m_nProgress >= 50)
+                    m_progressTimer.Change(5000, 5000);
+                else if (m_nProgress >= 20)
+                    m_progressTimer.Change(2200, 2200);
+
+                UpdateProgress(m_nProgress);
             }
-
-
-            // Ticks slow from 1 s to 2.2 s at 20 and to 5 s at 50; reaching 70 takes about 20 + 66
-            // + 100 = 186 s.
-            if (m_nProgress >= 50)
-                m_progressTimer.Change(5000, 5000);
-            else if (m_nProgress >= 20)
-                m_progressTimer.Change(2200, 2200);
-            
-            UpdateProgress(m_nProgress);
         }
 
         private void getDesFiles()
