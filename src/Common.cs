@@ -56,7 +56,9 @@ namespace FXSharpConvert
                 sr.Close();
                 return false;
             }
-            return true;
+            // Almost any even run of bytes decodes as UTF-16, ANSI and GBK text included; only
+            // UTF-16 text holds zero bytes, as in its line break "\n\0" or any Latin letter.
+            return Array.IndexOf(File.ReadAllBytes(fileName), (byte)0) >= 0;
         }
     }
 }

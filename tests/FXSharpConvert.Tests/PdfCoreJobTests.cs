@@ -79,15 +79,18 @@ namespace FXSharpConvert.Tests
             File.WriteAllLines(first, new[] { "第一行 中文文本", "Grüße, Привет" });
             string second = PathOf("second.txt");
             File.WriteAllLines(second, Enumerable.Range(1, 120).Select(i => "line " + i));
+            string ansi = PathOf("ansi.txt");
+            File.WriteAllText(ansi, "Café ok\n", System.Text.Encoding.GetEncoding("ISO-8859-1"));
             string output = PathOf("text.pdf");
 
-            Finished(Run(16, output, 1, new[] { Source(first), Source(second) }));
+            Finished(Run(16, output, 1, new[] { Source(first), Source(second), Source(ansi) }));
 
             List<string> pages = PdfPages(output);
             Assert.True(pages.Count >= 3, pages.Count.ToString());
             Assert.Equal("第一行 中文文本Grüße, Привет", pages[0]);
             Assert.StartsWith("line 1line 2", pages[1]);
-            Assert.EndsWith("line 120", pages.Last());
+            Assert.EndsWith("line 120", pages[pages.Count - 2]);
+            Assert.Matches("^Caf.? ok$", pages.Last());
         }
 
         [Fact]
