@@ -698,6 +698,8 @@ namespace FXSharpConvert
             // The image is re-encoded as JPEG, which has no alpha channel, so any transparency in
             // the source is lost.
             tempBitmap.Save(imageStream, System.Drawing.Imaging.ImageFormat.Jpeg);
+            // Rewound, so SetImage reads the image from its start.
+            imageStream.Seek(0, System.IO.SeekOrigin.Begin);
             // The positions below use the scaled size, not the original.
             nWidth = tempBitmap.Width;
             nHeight = tempBitmap.Height;

@@ -26,12 +26,13 @@ namespace Aspose.Pdf
             m_image = null;
         }
 
-        /// <summary>Reads the whole stream, wherever it is positioned.</summary>
+        /// <summary>Reads the image from the stream's position to its end, and leaves the position where it was.</summary>
         public void SetImage(Stream stream)
         {
-            stream.Position = 0;
+            long start = stream.Position;
             MemoryStream copy = new MemoryStream();
             stream.CopyTo(copy);
+            stream.Position = start;
             m_image = copy.ToArray();
             m_text = null;
         }
