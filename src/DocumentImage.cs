@@ -74,6 +74,7 @@ namespace FXSharpConvert
                 Image image = Image.FromFile(strImagePath);
                 int nImageHeight = image.Height;
                 int nImageWidth = image.Width;
+                image.Dispose();
 
                 // 比较长宽，超出页面部分等比压缩
                 Aspose.Pdf.PageInfo pageinfo = page.PageInfo;

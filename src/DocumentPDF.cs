@@ -703,6 +703,8 @@ namespace FXSharpConvert
             // The positions below use the scaled size, not the original.
             nWidth = tempBitmap.Width;
             nHeight = tempBitmap.Height;
+            bitmap.Dispose();
+            tempBitmap.Dispose();
 
             double radian = 0.017453292519943295 * nAngle;
             // For a 50 x 25 image the rise is sin 45° * 50 ≈ 35.36.
@@ -780,6 +782,7 @@ namespace FXSharpConvert
                 }
                 else
                 {
+                    pdfFileSecurity.Close();
                     throw new Exception("Invalid password!");
                 }
 
@@ -806,6 +809,7 @@ namespace FXSharpConvert
                 pdfFileSecurity.EncryptFile(documentListItem.strPwd, documentListItem.strPwd, 
                                             Aspose.Pdf.Facades.DocumentPrivilege.AllowAll, Aspose.Pdf.Facades.KeySize.x256, Aspose.Pdf.Facades.Algorithm.AES);
                 pdfFileSecurity.Save(m_desFiles[0]);
+                pdfFileSecurity.Close();
 
                 StopProgressTimer();
             }
