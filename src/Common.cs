@@ -15,7 +15,7 @@ namespace FXSharpConvert
                 return Encoding.UTF8;
             }
 
-            if (isUicode(fileName) == true)
+            if (isUnicode(fileName) == true)
             {
                 return Encoding.Unicode;
             }
@@ -42,7 +42,7 @@ namespace FXSharpConvert
             return true;
         }
 
-        private static bool isUicode(string fileName)
+        private static bool isUnicode(string fileName)
         {
             // Little-endian UTF-16 that throws on invalid data, so failure rules it out.
             StreamReader sr = new StreamReader(fileName, new UnicodeEncoding(false, false, true));

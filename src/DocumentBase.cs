@@ -19,7 +19,7 @@ namespace FXSharpConvert
         protected DocumentCommand m_documentCommand;
         protected List<string> m_desFiles;     //目标文件路径列表
         /// <summary>
-        /// Parallel to m_desFiles by index; RepalceDesFile moves m_desFiles[i] to
+        /// Parallel to m_desFiles by index; ReplaceDesFile moves m_desFiles[i] to
         /// m_realDesFiles[i], so both lists must always grow together.
         /// </summary>
         protected List<string> m_realDesFiles; //实际输出文件名
@@ -138,28 +138,28 @@ namespace FXSharpConvert
         protected FILETYPE GetFileType(string strFilePath)
         {
             FILETYPE fileType = FILETYPE.FILETYPE_NONE;
-            String strExtention = Path.GetExtension(strFilePath);
+            String strExtension = Path.GetExtension(strFilePath);
             // The comparison is case-sensitive, so ".PDF" or ".Docx" fall through to
             // FILETYPE_NONE.
-            if (String.Compare(strExtention, ".pdf", false) == 0)    //pdf
+            if (String.Compare(strExtension, ".pdf", false) == 0)    //pdf
             {
                 fileType = FILETYPE.FILETYPE_PDF;
             }
-            else if (String.Compare(strExtention, ".doc", false) == 0 || String.Compare(strExtention, ".docx", false) == 0)    //word
+            else if (String.Compare(strExtension, ".doc", false) == 0 || String.Compare(strExtension, ".docx", false) == 0)    //word
             {
                 fileType = FILETYPE.FILETYPE_WORD;
             }
-            else if (String.Compare(strExtention, ".xls", false) == 0 || String.Compare(strExtention, ".xlsx", false) == 0)    //excel
+            else if (String.Compare(strExtension, ".xls", false) == 0 || String.Compare(strExtension, ".xlsx", false) == 0)    //excel
             {
                 fileType = FILETYPE.FILETYPE_EXCEL;
             }
-            else if (String.Compare(strExtention, ".ppt", false) == 0 || String.Compare(strExtention, ".pptx", false) == 0)    //ppt
+            else if (String.Compare(strExtension, ".ppt", false) == 0 || String.Compare(strExtension, ".pptx", false) == 0)    //ppt
             {
                 fileType = FILETYPE.FILETYPE_PPT;
             }
-            else if (String.Compare(strExtention, ".bmp", false) == 0 || String.Compare(strExtention, ".jpg", false) == 0 ||
-               String.Compare(strExtention, ".jpeg", false) == 0 || String.Compare(strExtention, ".png", false) == 0 ||
-               String.Compare(strExtention, ".gif", false) == 0 || String.Compare(strExtention, ".tif", false) == 0)    //图片
+            else if (String.Compare(strExtension, ".bmp", false) == 0 || String.Compare(strExtension, ".jpg", false) == 0 ||
+               String.Compare(strExtension, ".jpeg", false) == 0 || String.Compare(strExtension, ".png", false) == 0 ||
+               String.Compare(strExtension, ".gif", false) == 0 || String.Compare(strExtension, ".tif", false) == 0)    //图片
             {
                 fileType = FILETYPE.FILETYPE_IMAGE;
             }
@@ -215,7 +215,7 @@ namespace FXSharpConvert
         /// <summary>
         /// 将转换成功的临时文件移动到目标文件中
         /// </summary>
-        protected void RepalceDesFile()
+        protected void ReplaceDesFile()
         {
             // File.Move throws if a target already exists or a temporary file was never written,
             // and files already moved stay moved.

@@ -28,7 +28,7 @@ namespace FXSharpConvert
                     convertExcelToPDF();
                 }
 
-                RepalceDesFile();
+                ReplaceDesFile();
                 this.UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_FINISH, "");
             }
             catch (System.Exception exp)
@@ -69,20 +69,20 @@ namespace FXSharpConvert
         {
             StartProgressTimer();
 
-            Aspose.Cells.Workbook resultWordbook = new Aspose.Cells.Workbook();
+            Aspose.Cells.Workbook resultWorkbook = new Aspose.Cells.Workbook();
             // The new workbook starts with a default sheet, cleared so only copied sheets appear
             // in the output.
-            resultWordbook.Worksheets.Clear();
+            resultWorkbook.Worksheets.Clear();
 
-            Aspose.Cells.Workbook tempWordbook;
+            Aspose.Cells.Workbook tempWorkbook;
             foreach (DocumentListItem item in m_documentCommand.documentList)
             {
-                tempWordbook = new Aspose.Cells.Workbook(item.strSourceFile);
+                tempWorkbook = new Aspose.Cells.Workbook(item.strSourceFile);
 
                 // Without a range selection the whole source workbook is appended.
                 if (null == item.selectPageNums || 0 == item.selectPageNums.Count)
                 {
-                    resultWordbook.Combine(tempWordbook);
+                    resultWorkbook.Combine(tempWorkbook);
                 }
                 else
                 {
@@ -92,8 +92,8 @@ namespace FXSharpConvert
                         {
                             // startPageNum is 1-based, so a range starting at 3 with total 2
                             // copies sheets at indexes 2 and 3.
-                            Aspose.Cells.Worksheet workSheet = tempWordbook.Worksheets[i + iter.startPageNum - 1];
-                            Aspose.Cells.Worksheet finalWorkSheet = resultWordbook.Worksheets.Add(workSheet.Name);
+                            Aspose.Cells.Worksheet workSheet = tempWorkbook.Worksheets[i + iter.startPageNum - 1];
+                            Aspose.Cells.Worksheet finalWorkSheet = resultWorkbook.Worksheets.Add(workSheet.Name);
                             finalWorkSheet.Copy(workSheet);
                         }
                     }
@@ -103,7 +103,7 @@ namespace FXSharpConvert
             Aspose.Cells.PdfSaveOptions options = new Aspose.Cells.PdfSaveOptions();
             // Each sheet's columns are kept on one page width instead of splitting across pages.
             options.AllColumnsInOnePagePerSheet = true;
-            resultWordbook.Save(m_desFiles[0], options);
+            resultWorkbook.Save(m_desFiles[0], options);
 
             StopProgressTimer();
         }
@@ -114,18 +114,18 @@ namespace FXSharpConvert
 
             DocumentListItem item = m_documentCommand.documentList[0];
 
-            Aspose.Cells.Workbook tempWordbook = new Aspose.Cells.Workbook(item.strSourceFile);
-            Aspose.Cells.Workbook resultWordbook;
+            Aspose.Cells.Workbook tempWorkbook = new Aspose.Cells.Workbook(item.strSourceFile);
+            Aspose.Cells.Workbook resultWorkbook;
 
             foreach (SelectPageNumsItem iter in item.selectPageNums)
             {
-                resultWordbook = new Aspose.Cells.Workbook();
-                resultWordbook.Worksheets.Clear();
+                resultWorkbook = new Aspose.Cells.Workbook();
+                resultWorkbook.Worksheets.Clear();
 
                 for (int i = 0; i < iter.totalPageNum; i++)
                 {
-                    Aspose.Cells.Worksheet workSheet = tempWordbook.Worksheets[i + iter.startPageNum - 1];
-                    Aspose.Cells.Worksheet finalWorkSheet = resultWordbook.Worksheets.Add(workSheet.Name);
+                    Aspose.Cells.Worksheet workSheet = tempWorkbook.Worksheets[i + iter.startPageNum - 1];
+                    Aspose.Cells.Worksheet finalWorkSheet = resultWorkbook.Worksheets.Add(workSheet.Name);
                     finalWorkSheet.Copy(workSheet);
                 }
 
@@ -134,7 +134,7 @@ namespace FXSharpConvert
                 int nTempIndex = item.selectPageNums.IndexOf(iter);
                 Aspose.Cells.PdfSaveOptions options = new Aspose.Cells.PdfSaveOptions();
                 options.AllColumnsInOnePagePerSheet = true;
-                resultWordbook.Save(m_desFiles[nTempIndex], options);
+                resultWorkbook.Save(m_desFiles[nTempIndex], options);
             }
 
             StopProgressTimer();

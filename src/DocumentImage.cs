@@ -31,7 +31,7 @@ namespace FXSharpConvert
 
                 // Runs even when the command is not image-to-PDF, so the finish state is reported
                 // regardless.
-                RepalceDesFile();
+                ReplaceDesFile();
                 this.UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_FINISH, "");
             }
             catch (System.Exception exp)

@@ -1,8 +1,8 @@
 /*
  * Runs one PDF job described by a DocumentCommand. Process applies the Aspose license, picks a
- * handler by nCommand, then calls RepalceDesFile and reports finish; any exception stops the
+ * handler by nCommand, then calls ReplaceDesFile and reports finish; any exception stops the
  * progress timer and reports the exception message as the error. Every handler reads its sources
- * through GetDdocumet, which opens plain files directly and opens encrypted ones through a
+ * through GetDocument, which opens plain files directly and opens encrypted ones through a
  * decrypted copy kept under the local path by document id. Page ranges in selectPageNums are a
  * 1-based start page plus a count. Outputs go to m_desFiles by index, as one combined file or as
  * one file per range, page or input. Progress comes either from the timer started and stopped
@@ -55,7 +55,7 @@ namespace FXSharpConvert
                         convertPDFToImage();
                         break;
                     case CONVERT_COMMAND.CONVERTTYPE_TXT2PDF:
-                        ConvertTxtToPDf();
+                        ConvertTxtToPDF();
                         break;
                     case CONVERT_COMMAND.CONVERTTYPE_PDFCOMPRESS:
                         CompressPDF();
@@ -72,7 +72,7 @@ namespace FXSharpConvert
                 }
 
                 // Runs only after the handler returned without throwing.
-                RepalceDesFile();
+                ReplaceDesFile();
                 UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_FINISH, "");
             }
             catch(Exception e)
@@ -122,7 +122,7 @@ namespace FXSharpConvert
             Aspose.Pdf.Document document = new Aspose.Pdf.Document();
             foreach (DocumentListItem documentListItem in m_documentCommand.documentList)
             {
-                Aspose.Pdf.Document tempDoc = GetDdocumet(documentListItem);
+                Aspose.Pdf.Document tempDoc = GetDocument(documentListItem);
                 // An empty range list takes every page of that input.
                 if (documentListItem.selectPageNums.Count == 0)
                 {
@@ -154,7 +154,7 @@ namespace FXSharpConvert
             StartProgressTimer();
 
             DocumentListItem documentListItem = m_documentCommand.documentList[0];
-            Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+            Aspose.Pdf.Document document = GetDocument(documentListItem);
             foreach (SelectPageNumsItem pageNumsItem in documentListItem.selectPageNums)
             {
                 // A fresh document for each range, so each output holds only its own pages.
@@ -260,7 +260,7 @@ namespace FXSharpConvert
             StartProgressTimer();
 
             DocumentListItem documentListItem = m_documentCommand.documentList[0];
-            Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+            Aspose.Pdf.Document document = GetDocument(documentListItem);
             if(documentListItem.selectPageNums.Count == 0)
             {
                 for(int nPageNum=1; nPageNum<=document.Pages.Count; nPageNum++)
@@ -297,7 +297,7 @@ namespace FXSharpConvert
             Directory.CreateDirectory(strTempPath);
             foreach (DocumentListItem documentListItem in m_documentCommand.documentList)
             {
-                Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+                Aspose.Pdf.Document document = GetDocument(documentListItem);
                 if (documentListItem.selectPageNums.Count == 0)
                 {
                     for (int nPageNum = 1; nPageNum <= document.Pages.Count; nPageNum++)
@@ -446,7 +446,7 @@ namespace FXSharpConvert
             Aspose.Pdf.Text.TextAbsorber textAbsorber = new Aspose.Pdf.Text.TextAbsorber();
             foreach (DocumentListItem documentListItem in m_documentCommand.documentList)
             {
-                Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+                Aspose.Pdf.Document document = GetDocument(documentListItem);
                 if (documentListItem.selectPageNums.Count == 0)
                 {
                     // With no ranges, the whole document is visited.
@@ -473,7 +473,7 @@ namespace FXSharpConvert
             StartProgressTimer();
 
             DocumentListItem documentListItem = m_documentCommand.documentList[0];
-            Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+            Aspose.Pdf.Document document = GetDocument(documentListItem);
             foreach (SelectPageNumsItem pageNumsItem in documentListItem.selectPageNums)
             {
                 // A new absorber for each range keeps one range's text out of the next range's
@@ -496,7 +496,7 @@ namespace FXSharpConvert
         /// a new page, and each line becomes its own 8-point text paragraph in the Microsoft YaHei
         /// font.
         /// </summary>
-        private void ConvertTxtToPDf()
+        private void ConvertTxtToPDF()
         {
             StartProgressTimer();
 
@@ -537,7 +537,7 @@ namespace FXSharpConvert
             for (int nIndex = 0; nIndex < m_documentCommand.documentList.Count; nIndex++)
             {
                 DocumentListItem documentListItem = m_documentCommand.documentList[nIndex];
-                Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+                Aspose.Pdf.Document document = GetDocument(documentListItem);
                 Aspose.Pdf.Optimization.OptimizationOptions options = new Aspose.Pdf.Optimization.OptimizationOptions();
                 // Images are recompressed at quality 10 and capped at 150 DPI, and fonts are
                 // unembedded, trading fidelity for a smaller file.
@@ -585,7 +585,7 @@ namespace FXSharpConvert
             StartProgressTimer();
 
             DocumentListItem documentListItem = m_documentCommand.documentList[0];
-            Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+            Aspose.Pdf.Document document = GetDocument(documentListItem);
             int nRotateAngle = 45;
             int nFontSize = 10;
             string strWaterMark = documentListItem.strWaterMark;
@@ -612,7 +612,7 @@ namespace FXSharpConvert
                  // GetPageRect(false) ignores page rotation, so these are the unrotated page
                  // dimensions.
                  double nPageWidth = document.Pages[nPageNum].GetPageRect(false).Width;
-                 double nPageHeitht = document.Pages[nPageNum].GetPageRect(false).Height;
+                 double nPageHeight = document.Pages[nPageNum].GetPageRect(false).Height;
 
                  Aspose.Pdf.WatermarkArtifact watermarkArtifact = new Aspose.Pdf.WatermarkArtifact();
                  watermarkArtifact.SetTextAndState(strWaterMark, new Aspose.Pdf.Text.TextState{ FontSize = nFontSize, 
@@ -644,7 +644,7 @@ namespace FXSharpConvert
                         watermarkArtifact.LeftMargin = (nVIndex - 1) * (nPageWidth / nWaterMarkVLineCount) + nFontSize;
                         for (int nHIndex = 1; nHIndex <= nWaterMarkHLineCount; nHIndex++)
                         {
-                            watermarkArtifact.TopMargin = (nHIndex - 1) * (nPageHeitht / nWaterMarkHLineCount) + textOffset;
+                            watermarkArtifact.TopMargin = (nHIndex - 1) * (nPageHeight / nWaterMarkHLineCount) + textOffset;
                             document.Pages[nPageNum].Artifacts.Add(watermarkArtifact);
                         }
                     }
@@ -668,7 +668,7 @@ namespace FXSharpConvert
             StartProgressTimer();
 
             DocumentListItem documentListItem = m_documentCommand.documentList[0];
-            Aspose.Pdf.Document document = GetDdocumet(documentListItem);
+            Aspose.Pdf.Document document = GetDocument(documentListItem);
             int nRotateAngle = 45;
             int nWaterMarkHLineCount = 3;
             int nWaterMarkVLineCount = 3;
@@ -713,7 +713,7 @@ namespace FXSharpConvert
             for (int nPageNum = 1; nPageNum <= document.Pages.Count; nPageNum++)
             {
                 double nPageWidth = document.Pages[nPageNum].GetPageRect(false).Width;
-                double nPageHeitht = document.Pages[nPageNum].GetPageRect(false).Height;
+                double nPageHeight = document.Pages[nPageNum].GetPageRect(false).Height;
 
                 Aspose.Pdf.WatermarkArtifact watermarkArtifact = new Aspose.Pdf.WatermarkArtifact();
                 watermarkArtifact.SetImage(imageStream);
@@ -738,7 +738,7 @@ namespace FXSharpConvert
                         watermarkArtifact.LeftMargin = (nVIndex - 1) * (nPageWidth / nWaterMarkVLineCount) + nHeight;
                         for (int nHIndex = 1; nHIndex <= nWaterMarkHLineCount; nHIndex++)
                         {
-                            watermarkArtifact.TopMargin = (nHIndex - 1) * (nPageHeitht / nWaterMarkHLineCount) + textOffset;
+                            watermarkArtifact.TopMargin = (nHIndex - 1) * (nPageHeight / nWaterMarkHLineCount) + textOffset;
                             document.Pages[nPageNum].Artifacts.Add(watermarkArtifact);
                         }
                     }
@@ -753,7 +753,7 @@ namespace FXSharpConvert
         /// <summary>
         /// Needs exactly one document. A wrong password throws, and Process reports it as the
         /// error. On success the plain copy is saved and reopened to count its pages, and the
-        /// command item is marked decrypted, which GetDdocumet requires before reading an encrypted
+        /// command item is marked decrypted, which GetDocument requires before reading an encrypted
         /// source.
         /// </summary>
         private void DecryptPDF()
@@ -768,7 +768,7 @@ namespace FXSharpConvert
                 if(pdfFileSecurity.DecryptFile(documentListItem.strPwd))
                 {
                     // Without an explicit output, the copy goes to the local path under the
-                    // document id. GetDdocumet checks that same path, so later jobs reuse the copy
+                    // document id. GetDocument checks that same path, so later jobs reuse the copy
                     // instead of decrypting again.
                     string strFile = (m_desFiles.Count>0)? m_desFiles[0]:Path.Combine(GetLocalPath(), documentListItem.strDocumentId);
                     pdfFileSecurity.Save(strFile);
@@ -825,7 +825,7 @@ namespace FXSharpConvert
         /// from strPwd on first use and reused after that. Plain sources open directly from
         /// strSourceFile.
         /// </summary>
-        private Aspose.Pdf.Document GetDdocumet(DocumentListItem documentListItem)
+        private Aspose.Pdf.Document GetDocument(DocumentListItem documentListItem)
         {
             Aspose.Pdf.Document document = null;
             if (documentListItem.bIsEncrypted)

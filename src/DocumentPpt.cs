@@ -30,12 +30,11 @@ namespace FXSharpConvert
                 CONVERT_COMMAND nHandleType = m_documentCommand.nCommand;
                 if (nHandleType == CONVERT_COMMAND.CONVERTTYPE_PPT2PDF)
                 {
-                    // Despite its name, this method handles presentations.
-                    convertExcelToPDF();
+                    convertPptToPDF();
                 }
 
                 //替换目标文件
-                RepalceDesFile();
+                ReplaceDesFile();
 
                 //文件转换完成
                 UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_FINISH, "");
@@ -59,7 +58,7 @@ namespace FXSharpConvert
 
         #region 私有方法
 
-        private void convertExcelToPDF()
+        private void convertPptToPDF()
         {
             int srcFileCount = m_documentCommand.documentList.Count;  //源文档总的个数
             int desFileCount = m_desFiles.Count;  //目标文档总的个数
@@ -77,7 +76,7 @@ namespace FXSharpConvert
                     throw new Exception("Invalid params!");
                 }
 
-                convertSingleExcelToMultiPDF();
+                convertSinglePptToMultiPDF();
             }
             else
             {
@@ -141,7 +140,7 @@ namespace FXSharpConvert
         /// <summary>
         /// 分页导出
         /// </summary>
-        private void convertSingleExcelToMultiPDF()
+        private void convertSinglePptToMultiPDF()
         {
             StartProgressTimer();
 

@@ -31,7 +31,7 @@ namespace FXSharpConvert
                 license.SetLicense(m_streamLicense);
 
                 CONVERT_COMMAND nHandleType = m_documentCommand.nCommand;
-                // Other commands convert nothing, yet RepalceDesFile still runs and the Move
+                // Other commands convert nothing, yet ReplaceDesFile still runs and the Move
                 // throws because no temporary file exists.
                 if (nHandleType == CONVERT_COMMAND.CONVERTTYPE_WORD2PDF)//word转PDF
                 {
@@ -39,7 +39,7 @@ namespace FXSharpConvert
                 }
 
                 //替换目标文件
-                RepalceDesFile();
+                ReplaceDesFile();
 
                 //文件转换完成
                 UpdateDocumentState(DOCUMENTSTATE.DOCUMENTSTATE_CONVERT_FINISH, "");
