@@ -22,8 +22,7 @@ namespace FXSharpConvert
                 Aspose.Cells.License license = new Aspose.Cells.License();
                 license.SetLicense(m_streamLicense);
 
-                CONVERT_COMMAND commond = m_documentCommand.nCommand;
-                if (commond == CONVERT_COMMAND.CONVERTTYPE_EXCEL2PDF)
+                if (m_documentCommand.nCommand == CONVERT_COMMAND.CONVERTTYPE_EXCEL2PDF)
                 {
                     convertExcelToPDF();
                 }

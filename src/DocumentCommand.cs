@@ -86,16 +86,14 @@ namespace FXSharpConvert
 
         public string ToJson()
         {
-            string jsonString = JsonConvert.SerializeObject(this);
-            return jsonString;
+            return JsonConvert.SerializeObject(this);
         }
 
         public static DocumentCommand ParseJson(string strJson)
         {
             // The object is constructed first, so any member missing from the JSON keeps its
             // constructor default.
-            DocumentCommand documentCommand = JsonConvert.DeserializeObject<DocumentCommand>(strJson);
-            return documentCommand;
+            return JsonConvert.DeserializeObject<DocumentCommand>(strJson);
         }
     }
 }

@@ -23,8 +23,7 @@ namespace FXSharpConvert
                 Aspose.Pdf.License license = new Aspose.Pdf.License();
                 license.SetLicense(m_streamLicense);
 
-                CONVERT_COMMAND commond = m_documentCommand.nCommand;
-                if (commond == CONVERT_COMMAND.CONVERTTYPE_IMAGE2PDF)
+                if (m_documentCommand.nCommand == CONVERT_COMMAND.CONVERTTYPE_IMAGE2PDF)
                 {
                     convertImageToPDF();
                 }

@@ -184,8 +184,7 @@ namespace FXSharpConvert
             switch(m_documentCommand.nCommand)
             {
                 case CONVERT_COMMAND.CONVERTTYPE_PDF2PDF:
-                    Aspose.Pdf.PdfSaveOptions pdfSaveOptions = new Aspose.Pdf.PdfSaveOptions();
-                    saveOptions = pdfSaveOptions;
+                    saveOptions = new Aspose.Pdf.PdfSaveOptions();
                     if (needProgress)
                     {
                         StartProgressTimer();
@@ -602,7 +601,7 @@ namespace FXSharpConvert
             // 50.
             int nWidth = strWaterMark.Length * nFontSize;
             // Converts degrees to radians (pi / 180 per degree).
-            double radian = 0.017453292519943295 * nAngle;
+            double radian = Math.PI / 180 * nAngle;
             // The vertical rise of the tilted text: sin 45° * 50 ≈ 35.36. Every row's top margin
             // is pushed down by this amount.
             double textOffset = Math.Sin(radian) * nWidth;
@@ -706,7 +705,7 @@ namespace FXSharpConvert
             bitmap.Dispose();
             tempBitmap.Dispose();
 
-            double radian = 0.017453292519943295 * nAngle;
+            double radian = Math.PI / 180 * nAngle;
             // For a 50 x 25 image the rise is sin 45° * 50 ≈ 35.36.
             double textOffset = Math.Sin(radian) * nWidth;
 

@@ -27,8 +27,7 @@ namespace FXSharpConvert
                 Aspose.Slides.License license = new Aspose.Slides.License();
                 license.SetLicense(m_streamLicense);
 
-                CONVERT_COMMAND nHandleType = m_documentCommand.nCommand;
-                if (nHandleType == CONVERT_COMMAND.CONVERTTYPE_PPT2PDF)
+                if (m_documentCommand.nCommand == CONVERT_COMMAND.CONVERTTYPE_PPT2PDF)
                 {
                     convertPptToPDF();
                 }

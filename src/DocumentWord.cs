@@ -30,10 +30,9 @@ namespace FXSharpConvert
                 Aspose.Words.License license = new Aspose.Words.License();
                 license.SetLicense(m_streamLicense);
 
-                CONVERT_COMMAND nHandleType = m_documentCommand.nCommand;
                 // Other commands convert nothing, yet ReplaceDesFile still runs and the Move
                 // throws because no temporary file exists.
-                if (nHandleType == CONVERT_COMMAND.CONVERTTYPE_WORD2PDF)//word转PDF
+                if (m_documentCommand.nCommand == CONVERT_COMMAND.CONVERTTYPE_WORD2PDF)//word转PDF
                 {
                     convertWordToPDF();
                 }
